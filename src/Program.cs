@@ -14,9 +14,9 @@ namespace BatchSendMail
 {
    static class Program
    {
-       private static string errfilePath = @"C:\\Inetpub\wwwroot\BatchSendMail\";
-       private static string filePath = @"D:\\mssweb\public\Board\";
-       private static string ePaperfilePath = @"D:\\mssweb\public\ePaperPublish\";
+       private static string errfilePath = Properties.Settings.Default.errfilePath;
+       private static string filePath = Properties.Settings.Default.filePath;
+       private static string ePaperfilePath = Properties.Settings.Default.ePaperfilePath;
        private static int countI;
 
       [STAThread]

@@ -13,5 +13,32 @@ namespace BatchSendMail.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("C:\\\\Inetpub\\wwwroot\\BatchSendMail\\")]
+        public string errfilePath {
+            get {
+                return ((string)(this["errfilePath"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("D:\\\\mssweb\\public\\Board\\")]
+        public string filePath {
+            get {
+                return ((string)(this["filePath"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("D:\\\\mssweb\\public\\ePaperPublish\\")]
+        public string ePaperfilePath {
+            get {
+                return ((string)(this["ePaperfilePath"]));
+            }
+        }
     }
 }
