@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Net;
 using System.Net.Mail;
 using System.Data;
 using System.Text;
@@ -172,7 +173,7 @@ namespace BatchSendMail
               mailMsg.Body = ReplaceBig5(MailBody.ToString());  //郵件本文
 
               SmtpClient smtp = new SmtpClient("127.0.0.1",25);
-              smtp.UseDefaultCredentials = true;
+              smtp.Credentials = CredentialCache.DefaultNetworkCredentials;
 
               smtp.Send(mailMsg);
               // Counts only messages whose Send returned without throwing.
