@@ -59,13 +59,9 @@ namespace MsgWebService
         {
             DataSet ds = Load();
             DataRow[] sent = Rows(ds.Tables["MailTo"]).Where(IsSent).ToArray();
-            foreach (DataRow row in sent)
-                row.Delete();
             // An attachment goes with the last row of its EmailID.
-            DataRow[] orphans = Rows(ds.Tables["MailAttachment"])
-                .Where(att => !Rows(ds.Tables["MailTo"]).Any(row => row.RowState != DataRowState.Deleted && row["EmailID"].ToString() == att["EmailID"].ToString()))
-                .ToArray();
-            foreach (DataRow row in orphans)
+            string[] kept = Rows(ds.Tables["MailTo"]).Except(sent).Select(row => row["EmailID"].ToString()).ToArray();
+            foreach (DataRow row in sent.Concat(Rows(ds.Tables["MailAttachment"]).Where(att => !kept.Contains(att["EmailID"].ToString()))))
                 row.Delete();
             ds.AcceptChanges();
             ds.WriteXml(queueFile);
