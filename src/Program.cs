@@ -82,11 +82,12 @@ namespace BatchSendMail
                       {
                           case "email":
                               DataTable dt1 = gb.GetMailAttachment(emailID);
-                              SendMail(dt.Rows[i]["EmailID"].ToString(), dt.Rows[i]["MailSubject"].ToString(), dt.Rows[i]["UserMail"].ToString(), dt.Rows[i]["MailBody"].ToString(),
+                              bool sent = SendMail(dt.Rows[i]["EmailID"].ToString(), dt.Rows[i]["MailSubject"].ToString(), dt.Rows[i]["UserMail"].ToString(), dt.Rows[i]["MailBody"].ToString(),
                            dt.Rows[i]["xDeptName"].ToString(), dt.Rows[i]["xName"].ToString(), dt.Rows[i]["UserName"].ToString(), dt1);
                               // ukey must convert to int; Convert.ToInt32 throws on DBNull, which
                               // ends the loop.
-                              gb.SetMailIsSend(Convert.ToInt32( dt.Rows[i]["ukey"] ));
+                              if (sent)
+                                  gb.SetMailIsSend(Convert.ToInt32( dt.Rows[i]["ukey"] ));
                               break;
                           case "paper":
 
@@ -96,15 +97,13 @@ namespace BatchSendMail
                                   string str = "";
                                   // Both halves must exist; a missing file throws here, before
                                   // anything for this row is sent or marked.
-                                  StreamReader sr1 = new StreamReader(PathInFolder(ePaperfilePath, "ePaperPublish" + emailID + "_1.htm"), big5);
-                                  StreamReader sr2 = new StreamReader(PathInFolder(ePaperfilePath, "ePaperPublish" + emailID + "_2.htm"), big5);
-                                  // Part 1 always comes before part 2 in the body.
-                                  str = sr1.ReadToEnd() + sr2.ReadToEnd();
-                                  sr1.Close();
-                                  sr2.Close();
+                                  using (StreamReader sr1 = new StreamReader(PathInFolder(ePaperfilePath, "ePaperPublish" + emailID + "_1.htm"), big5))
+                                  using (StreamReader sr2 = new StreamReader(PathInFolder(ePaperfilePath, "ePaperPublish" + emailID + "_2.htm"), big5))
+                                      // Part 1 always comes before part 2 in the body.
+                                      str = sr1.ReadToEnd() + sr2.ReadToEnd();
 
-                                  SendEpaper(dt.Rows[i]["EmailID"].ToString(), dt.Rows[i]["MailSubject"].ToString(), dt.Rows[i]["UserMail"].ToString(), str );
-                                  gb.SetMailIsSend(Convert.ToInt32(dt.Rows[i]["ukey"]));
+                                  if (SendEpaper(dt.Rows[i]["EmailID"].ToString(), dt.Rows[i]["MailSubject"].ToString(), dt.Rows[i]["UserMail"].ToString(), str ))
+                                      gb.SetMailIsSend(Convert.ToInt32(dt.Rows[i]["ukey"]));
                               }
                               else
                               {
@@ -114,9 +113,9 @@ namespace BatchSendMail
                               break;
                           case "PWChg":
                               DataTable dt11 = gb.GetMailAttachment(emailID);
-                              SendMail(dt.Rows[i]["EmailID"].ToString(), dt.Rows[i]["MailSubject"].ToString(), dt.Rows[i]["UserMail"].ToString(), dt.Rows[i]["MailBody"].ToString(),
-                           dt.Rows[i]["xDeptName"].ToString(), dt.Rows[i]["xName"].ToString(), dt.Rows[i]["UserName"].ToString(), dt11);
-                              gb.SetMailIsSend(Convert.ToInt32(dt.Rows[i]["ukey"]));
+                              if (SendMail(dt.Rows[i]["EmailID"].ToString(), dt.Rows[i]["MailSubject"].ToString(), dt.Rows[i]["UserMail"].ToString(), dt.Rows[i]["MailBody"].ToString(),
+                           dt.Rows[i]["xDeptName"].ToString(), dt.Rows[i]["xName"].ToString(), dt.Rows[i]["UserName"].ToString(), dt11))
+                                  gb.SetMailIsSend(Convert.ToInt32(dt.Rows[i]["ukey"]));
                               break;
                           default:
                               fs.WriteLine("Error:" + dt.Rows[i]["ukey"].ToString());
@@ -159,11 +158,11 @@ namespace BatchSendMail
           string b = gb.DeleteMailtoData();
       }
 
-      private static void SendEpaper(string emailID, string MailSubject, string GetAddress, string MailBody)
+      private static bool SendEpaper(string emailID, string MailSubject, string GetAddress, string MailBody)
       {
           try
           {
-              // Send failures are swallowed, so the caller still calls SetMailIsSend for this row.
+              // Returns false on a send failure, so the caller leaves this row unsent for the next run.
               MailMessage mailMsg = new MailMessage("service@mailer.example", GetAddress);
 
               mailMsg.IsBodyHtml = true;  //是否為 html 格式
@@ -178,23 +177,26 @@ namespace BatchSendMail
               smtp.Send(mailMsg);
               // Counts only messages whose Send returned without throwing.
               countI++;
+              return true;
           }
           catch (Exception)
           {
+              return false;
           }
 
       }
       /// <summary>
-      /// Exceptions, including a rejected attachment path, are swallowed, so the caller still marks
-      /// the row as sent.
+      /// Returns false on any exception, including a rejected attachment path, so the caller leaves
+      /// the row unsent.
       /// </summary>
-      private static void SendMail(string emailID, string MailSubject, string GetAddress, string MailBody,
+      private static bool SendMail(string emailID, string MailSubject, string GetAddress, string MailBody,
             string xDeptName, string xName, string UserName, DataTable dtA)
       {
+          MailMessage mailMsg = null;
           try
           {
               Encoding big5 = Encoding.GetEncoding("BIG5");
-              MailMessage mailMsg = new MailMessage("service@mailer.example", GetAddress);
+              mailMsg = new MailMessage("service@mailer.example", GetAddress);
 
               mailMsg.IsBodyHtml = true;  //是否為 html 格式
 
@@ -231,9 +233,17 @@ namespace BatchSendMail
               SmtpClient smtp = new SmtpClient("127.0.0.1", 25);
               smtp.Send(mailMsg);
               countI++;
+              return true;
           }
           catch (Exception)
           {
+              return false;
+          }
+          finally
+          {
+              // Disposing the message closes its attachment files.
+              if (mailMsg != null)
+                  mailMsg.Dispose();
           }
       }
       #region 取代 unicode

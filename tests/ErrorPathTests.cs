@@ -32,10 +32,10 @@ namespace BatchSendMail.Tests
         }
 
         [Fact]
-        public void AttachmentOutsideBoardSendsNoMailButMarksTheRow()
+        public void AttachmentOutsideBoardSendsNoMailAndLeavesTheRowQueued()
         {
             Assert.Empty(Failed.Value.Mails);
-            Assert.DoesNotContain("11", Failed.Value.QueuedKeys());
+            Assert.Contains("11", Failed.Value.QueuedKeys());
         }
 
         [Fact]
@@ -49,7 +49,18 @@ namespace BatchSendMail.Tests
         public void MissingEpaperHalfEndsTheLoopAndLeavesLaterRowsQueued()
         {
             Assert.Contains("ePaperPublish99_1.htm", ErrorList);
-            Assert.Equal(new[] { "10", "12", "13", "14" }, Failed.Value.QueuedKeys());
+            Assert.Equal(new[] { "10", "11", "12", "13", "14" }, Failed.Value.QueuedKeys());
+        }
+
+        [Fact]
+        public void PaperRowStaysQueuedWhenNoMailServerTakesIt()
+        {
+            MailRun run = new MailRun()
+                .Write("ePaperPublish/ePaperPublish7_1.htm", "<p>1</p>", Encoding.ASCII)
+                .Write("ePaperPublish/ePaperPublish7_2.htm", "<p>2</p>", Encoding.ASCII)
+                .Run("<MailTo><ukey>3</ukey><EmailID>7</EmailID><sendType>paper</sendType><MailSubject>x</MailSubject><UserMail>carl@example.com</UserMail></MailTo>", 2525);
+            Assert.Empty(run.Mails);
+            Assert.Equal(new[] { "3" }, run.QueuedKeys());
         }
     }
 }

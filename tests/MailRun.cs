@@ -17,7 +17,7 @@ namespace BatchSendMail.Tests
     /// <summary>
     /// One run of BatchSendMail.exe as a person starts it: in a fresh working folder holding Board/
     /// and ePaperPublish/, against the web service stand-in on a queue file, with Debian's aiosmtpd
-    /// taking the mail on 127.0.0.1:25.
+    /// taking the mail on 127.0.0.1:25, or on another port so that no server takes it.
     /// </summary>
     sealed class MailRun
     {
@@ -37,15 +37,15 @@ namespace BatchSendMail.Tests
             return this;
         }
 
-        public MailRun Run(string queueRows)
+        public MailRun Run(string queueRows, int smtpPort = 25)
         {
             Write("queue.xml", "<MailQueue>" + queueRows + "</MailQueue>", Encoding.UTF8);
-            Process smtp = Start("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox mail");
+            Process smtp = Start("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:" + smtpPort + " -c aiosmtpd.handlers.Mailbox mail");
             Process service = Start("mono", Root + "/stubs/MsgWebService/bin/Debug/net48/MsgWebService.exe queue.xml");
             try
             {
                 service.StandardOutput.ReadLine();
-                while (!Listening(25))
+                while (!Listening(smtpPort))
                     Thread.Sleep(100);
                 Assert.True(Start("mono", Root + "/src/bin/Debug/net48/BatchSendMail.exe").WaitForExit(60000));
             }
