@@ -155,7 +155,7 @@ namespace BatchSendMail
       private static void DeleteMail()
       {
           Service1Client gb = new Service1Client();
-          string b = gb.DeleteMailtoData();
+          gb.DeleteMailtoData();
       }
 
       private static bool SendEpaper(string emailID, string MailSubject, string GetAddress, string MailBody)
@@ -169,7 +169,7 @@ namespace BatchSendMail
               mailMsg.BodyEncoding = Encoding.UTF8;  //郵件本文編碼       
 
               mailMsg.Subject = MailSubject;  //郵件標題
-              mailMsg.Body = ReplaceBig5(MailBody.ToString());  //郵件本文
+              mailMsg.Body = ReplaceBig5(MailBody);  //郵件本文
 
               SmtpClient smtp = new SmtpClient("127.0.0.1",25);
               smtp.Credentials = CredentialCache.DefaultNetworkCredentials;
