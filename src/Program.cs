@@ -61,33 +61,33 @@ namespace BatchSendMail
        {
 
            // This list is recreated on every run, so it only holds failures from the latest run.
-           System.IO.StreamWriter fs = new System.IO.StreamWriter("C:\\SendMailErrorList.txt");
+           System.IO.StreamWriter errorList = new System.IO.StreamWriter("C:\\SendMailErrorList.txt");
 
           try
           {
-              Service1Client gb = new Service1Client();
-              DataTable dt = gb.GetMailToData();
+              Service1Client client = new Service1Client();
+              DataTable dt = client.GetMailToData();
 
               // Any exception thrown in this loop (web service call, missing ePaper file, bad
               // ukey) jumps to the outer catch, and the remaining rows are not processed.
               for (int i = 0; i < dt.Rows.Count; i++)
               {
                   string emailID = dt.Rows[i]["EmailID"].ToString();
-                  string sendTypeA = dt.Rows[i]["sendType"].ToString();
+                  string sendType = dt.Rows[i]["sendType"].ToString();
                   // Rows with an empty sendType are skipped. They are neither sent nor marked as
                   // sent.
-                  if (!sendTypeA.Equals("") && !sendTypeA.Equals(null))
+                  if (!sendType.Equals("") && !sendType.Equals(null))
                   {
-                      switch (sendTypeA)
+                      switch (sendType)
                       {
                           case "email":
-                              DataTable dt1 = gb.GetMailAttachment(emailID);
+                              DataTable dt1 = client.GetMailAttachment(emailID);
                               bool sent = SendMail(dt.Rows[i]["EmailID"].ToString(), dt.Rows[i]["MailSubject"].ToString(), dt.Rows[i]["UserMail"].ToString(), dt.Rows[i]["MailBody"].ToString(),
                            dt.Rows[i]["xDeptName"].ToString(), dt.Rows[i]["xName"].ToString(), dt.Rows[i]["UserName"].ToString(), dt1);
                               // ukey must convert to int; Convert.ToInt32 throws on DBNull, which
                               // ends the loop.
                               if (sent)
-                                  gb.SetMailIsSend(Convert.ToInt32( dt.Rows[i]["ukey"] ));
+                                  client.SetMailIsSend(Convert.ToInt32( dt.Rows[i]["ukey"] ));
                               break;
                           case "paper":
 
@@ -103,22 +103,22 @@ namespace BatchSendMail
                                       str = sr1.ReadToEnd() + sr2.ReadToEnd();
 
                                   if (SendEpaper(dt.Rows[i]["EmailID"].ToString(), dt.Rows[i]["MailSubject"].ToString(), dt.Rows[i]["UserMail"].ToString(), str ))
-                                      gb.SetMailIsSend(Convert.ToInt32(dt.Rows[i]["ukey"]));
+                                      client.SetMailIsSend(Convert.ToInt32(dt.Rows[i]["ukey"]));
                               }
                               else
                               {
-                                  fs.WriteLine("此帳號寄出失敗:" + dt.Rows[i]["UserMail"].ToString());
+                                  errorList.WriteLine("此帳號寄出失敗:" + dt.Rows[i]["UserMail"].ToString());
 
                               }
                               break;
                           case "PWChg":
-                              DataTable dt11 = gb.GetMailAttachment(emailID);
+                              DataTable dt11 = client.GetMailAttachment(emailID);
                               if (SendMail(dt.Rows[i]["EmailID"].ToString(), dt.Rows[i]["MailSubject"].ToString(), dt.Rows[i]["UserMail"].ToString(), dt.Rows[i]["MailBody"].ToString(),
                            dt.Rows[i]["xDeptName"].ToString(), dt.Rows[i]["xName"].ToString(), dt.Rows[i]["UserName"].ToString(), dt11))
-                                  gb.SetMailIsSend(Convert.ToInt32(dt.Rows[i]["ukey"]));
+                                  client.SetMailIsSend(Convert.ToInt32(dt.Rows[i]["ukey"]));
                               break;
                           default:
-                              fs.WriteLine("Error:" + dt.Rows[i]["ukey"].ToString());
+                              errorList.WriteLine("Error:" + dt.Rows[i]["ukey"].ToString());
                               break;
                       }
 
@@ -129,9 +129,9 @@ namespace BatchSendMail
           }
           catch (Exception e)
           {
-              fs.WriteLine(e.Message);
+              errorList.WriteLine(e.Message);
           }
-           fs.Close();
+           errorList.Close();
 
        }
 
@@ -154,8 +154,8 @@ namespace BatchSendMail
 
       private static void DeleteMail()
       {
-          Service1Client gb = new Service1Client();
-          gb.DeleteMailtoData();
+          Service1Client client = new Service1Client();
+          client.DeleteMailtoData();
       }
 
       private static bool SendEpaper(string emailID, string MailSubject, string GetAddress, string MailBody)
